@@ -1,0 +1,11 @@
+namespace renvaZa.Scanner.MobileApp.Model
+{
+    public enum ScanMethod
+    {
+        None,
+        Camera,
+        QuantumScanner,
+        Keyboard,
+        KeyboardContinuous
+    }
+}

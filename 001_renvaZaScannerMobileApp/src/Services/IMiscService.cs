@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace renvaZa.Scanner.MobileApp.Services
+{
+    public interface IMiscService
+    {
+        Task UploadLogs(string deviceName);
+    }
+}

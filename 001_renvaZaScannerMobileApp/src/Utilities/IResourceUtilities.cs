@@ -1,0 +1,8 @@
+namespace renvaZa.Scanner.MobileApp.Utilities
+{
+    public interface IResourceUtilities
+    {
+        IResourceColors Colors { get; }
+        IResourceStyles Styles { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace renvaZa.Scanner.MobileApp.Utilities
+{
+    public interface IVibrationUtility
+    {
+        Task VibrateError();
+        Task VibrateWarning();
+        Task VibrateSuccess();
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace renvaZa.Infrastructure
+{
+    public partial class ObjectNotFoundException : Exception
+    {
+        private int _id;
+        private string _externalId;
+        private Tuple<string, int> _parent;
+
+        public int Id => _id;
+        public string ExternalId => _externalId;
+        public bool IsExternal => _externalId != null;
+        public Tuple<string, int> Parent => _parent;
+    }
+
+    public class ObjectNotFoundException<T> : ObjectNotFoundException
+    {
+        public ObjectNotFoundException(int id, Tuple<string, int> parent = null) : base(typeof(T).Name, id, parent)
+        {
+        }
+        public ObjectNotFoundException(string externalId, Tuple<string, int> parent = null) : base(typeof(T).Name, externalId, parent)
+        {
+        }
+    }
+}

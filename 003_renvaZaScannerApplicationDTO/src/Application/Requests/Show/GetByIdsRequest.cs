@@ -1,0 +1,6 @@
+namespace renvaZa.Scanner.DTO.Requests.Show;
+
+public class GetByIdsRequest
+{
+    public string[] ShowIds { get; set; }
+}
