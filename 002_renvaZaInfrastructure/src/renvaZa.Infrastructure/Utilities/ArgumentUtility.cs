@@ -32,7 +32,7 @@ namespace renvaZa.Infrastructure
         }
 
         public static T[] NotNullOrEmpty<T>(
-          [NotNull] T[] value,
+          [NotNull] this T[] value,
           [CallerArgumentExpression("value")] string name = "")
         {
             if (value == null ||
