@@ -1,0 +1,9 @@
+namespace renvaZa.Scanner.MobileApp.Views;
+
+public partial class EventsItemView : ResourceDictionary
+{
+    public EventsItemView()
+    {
+        InitializeComponent();
+    }
+}

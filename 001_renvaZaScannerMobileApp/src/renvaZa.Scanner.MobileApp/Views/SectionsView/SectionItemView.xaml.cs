@@ -1,0 +1,9 @@
+namespace renvaZa.Scanner.MobileApp.Views;
+
+public partial class SectionItemView : ResourceDictionary
+{
+    public SectionItemView()
+    {
+        InitializeComponent();
+    }
+}
