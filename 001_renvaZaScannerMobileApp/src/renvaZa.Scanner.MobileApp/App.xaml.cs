@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using renvaZa.Scanner.MobileApp.Factories;
-using renvaZa.Scanner.MobileApp.Helpers;
 using renvaZa.Scanner.MobileApp.Model.Messaging;
 using renvaZa.Scanner.MobileApp.Services;
 using Microsoft.Maui.Handlers;
@@ -120,6 +119,7 @@ public partial class App : Application
 
     private void ModifyEntry()
     {
+#if ANDROID
         EntryHandler.Mapper.AppendToMapping("MyCustomization", (handler, view) =>
         {
             handler.PlatformView.KeyPress += (sender, e) =>
@@ -145,5 +145,6 @@ public partial class App : Application
                 }
             };
         });
+#endif
     }
 }

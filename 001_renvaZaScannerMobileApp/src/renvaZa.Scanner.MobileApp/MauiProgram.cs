@@ -11,7 +11,6 @@ using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.Services.Implementations;
 using renvaZa.Scanner.MobileApp.Utilities;
 using renvaZa.Scanner.MobileApp.Utilities.Implementations;
-using renvaZa.Tuxedo.Model.Legacy.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
 using Plugin.Maui.Audio;
 using ZXing.Net.Maui.Controls;
@@ -20,6 +19,29 @@ namespace renvaZa.Scanner.MobileApp;
 
 public static class MauiProgram
 {
+    public static MauiApp CreateMauiApp(Action<MauiAppBuilder>? configure)
+    {
+        var builder = MauiApp.CreateBuilder();
+
+        builder
+            .UseMauiApp<App>()
+            .UseMauiCommunityToolkit()
+            .UseBarcodeReader()
+            .ConfigureFonts(fonts => fonts.AddFont("materialdesignicons-webfont.ttf", "MaterialDesignIcons"))
+            .RegisterDevices()
+            .RegisterOtherDependencies()
+            .RegisterServices("renvaZa.Scanner.MobileApp.Services")
+            .RegisterServices("renvaZa.Scanner.MobileApp.Utilities")
+            .RegisterServices("renvaZa.Scanner.MobileApp.Factories")
+            .RegisterUtilities()
+            .RegisterViews()
+            .RegisterViewModels();
+
+        configure?.Invoke(builder);
+
+        return builder.Build();
+    }
+
     public static MauiAppBuilder RegisterDevices(this MauiAppBuilder mauiAppBuilder)
     {
         return mauiAppBuilder;

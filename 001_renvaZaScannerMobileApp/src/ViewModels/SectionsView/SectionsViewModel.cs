@@ -130,7 +130,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.SectionsView
             }
             catch (HttpRequestException ex)
             {
-                _logService.Error(ex);
+                _logService.Error(ex, ex.Message);
 
                 await _alertUtility.Display(
                     Properties.Resources.Error,
@@ -141,7 +141,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.SectionsView
             }
             catch (Exception ex)
             {
-                _logService.Error(ex);
+                _logService.Error(ex, ex.Message);
 
                 await _alertUtility.Display(
                     Properties.Resources.Error,

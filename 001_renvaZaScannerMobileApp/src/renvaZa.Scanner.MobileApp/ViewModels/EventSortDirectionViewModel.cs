@@ -13,8 +13,8 @@ public class EventSortDirectionViewModel
 	{
 		Name = sortDirection switch
 		{
-			ShowSearchRequestOrderDirection.Asc => Resources.InAscendingOrder,
-			ShowSearchRequestOrderDirection.Desc => Resources.InDescendingOrder,
+			ShowSearchRequestOrderDirection.Ascending => Resources.InAscendingOrder,
+			ShowSearchRequestOrderDirection.Descending => Resources.InDescendingOrder,
 			_ => throw new ArgumentOutOfRangeException(nameof(sortDirection))
 		};
 

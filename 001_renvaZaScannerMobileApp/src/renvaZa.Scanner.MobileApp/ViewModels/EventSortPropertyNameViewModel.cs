@@ -13,7 +13,7 @@ public class EventSortPropertyNameViewModel
     {
         Name = eventSortPropertyName switch
         {
-            ShowSearchRequestOrderField.ShowDate => Resources.ByDate,
+            ShowSearchRequestOrderField.Date => Resources.ByDate,
             ShowSearchRequestOrderField.Title => Resources.ByTitle,
             _ => throw new ArgumentOutOfRangeException(nameof(eventSortPropertyName))
         };

@@ -20,7 +20,7 @@ public partial class EventsFilterViewModel : BaseViewModel<EventsFilterViewModel
 			ShowSearchRequestFilter.None => Resources.EventFilter_None,
 			ShowSearchRequestFilter.TodayOnly => Resources.EventFilter_TodayOnly,
 			ShowSearchRequestFilter.FutureOnly => Resources.EventFilter_FutureOnly,
-			ShowSearchRequestFilter.WeekOnly => Resources.EventFilter_ThisWeek,
+			ShowSearchRequestFilter.ThisWeek => Resources.EventFilter_ThisWeek,
 			_ => throw new ArgumentOutOfRangeException(nameof(eventFilter))
 		};
 

@@ -44,7 +44,7 @@ public partial class EventsSortingAndFiltersViewModel : BaseViewModel<EventsSort
 
         SortPropertyNames = new ObservableCollection<EventSortPropertyNameViewModel>
         {
-            new (ShowSearchRequestOrderField.ShowDate), 
+            new (ShowSearchRequestOrderField.Date), 
             new (ShowSearchRequestOrderField.Title)
         };
 
@@ -52,8 +52,8 @@ public partial class EventsSortingAndFiltersViewModel : BaseViewModel<EventsSort
 
         SortDirections = new ObservableCollection<EventSortDirectionViewModel>
         {
-            new (ShowSearchRequestOrderDirection.Asc), 
-            new (ShowSearchRequestOrderDirection.Desc)
+            new (ShowSearchRequestOrderDirection.Ascending), 
+            new (ShowSearchRequestOrderDirection.Descending)
         };
 
         SelectedSortDirection = SortDirections.Single(sd => sd.Value == _preferencesService.SortEventsDirection);
@@ -63,7 +63,7 @@ public partial class EventsSortingAndFiltersViewModel : BaseViewModel<EventsSort
             new (ShowSearchRequestFilter.None), 
             new (ShowSearchRequestFilter.TodayOnly), 
             new (ShowSearchRequestFilter.FutureOnly), 
-            new (ShowSearchRequestFilter.WeekOnly)
+            new (ShowSearchRequestFilter.ThisWeek)
         };
 
         SelectedFilter = Filters.Single(f => f.Value == _preferencesService.FilterEventsBy);

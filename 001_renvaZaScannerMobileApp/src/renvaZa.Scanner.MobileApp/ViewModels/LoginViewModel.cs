@@ -133,7 +133,7 @@ public partial class LoginViewModel : BaseViewModel<LoginViewModel>
 			{
 				errorMessage = Resources.LoginErrorMessage;
 			}
-			else if(e.Message.Contains("404"))
+			else if(e.StatusCode == HttpStatusCode.NotFound)
 			{
 				errorMessage = Resources.LoginErrorMessage;
 			}

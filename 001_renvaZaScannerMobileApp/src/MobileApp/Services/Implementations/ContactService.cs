@@ -70,7 +70,7 @@ internal class ContactService : IContactService
         }
         catch(Exception ex)
         {
-            _logService.Error(ex);
+            _logService.Error(ex, ex.Message);
             return [];
         }
     }

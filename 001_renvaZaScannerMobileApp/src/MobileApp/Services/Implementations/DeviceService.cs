@@ -36,7 +36,7 @@ public class DeviceService : IDeviceService
         }
         catch (System.Exception ex)
         {
-            _logService.Error(ex);
+            _logService.Error(ex, ex.Message);
             return Task.FromResult("Appareil inconnu");
         }
     }

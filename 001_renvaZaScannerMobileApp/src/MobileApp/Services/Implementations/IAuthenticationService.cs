@@ -3,7 +3,6 @@ namespace renvaZa.Scanner.MobileApp.Services;
 using Firebase.Auth;
 using Firebase.Auth.Providers;
 using renvaZa.Scanner.DTO.Requests.JwtAccount;
-using renvaZa.Scanner.MobileApp.Configurations;
 using renvaZa.Scanner.MobileApp.Model;
 using renvaZa.Scanner.MobileApp.Utilities;
 using System.Net;

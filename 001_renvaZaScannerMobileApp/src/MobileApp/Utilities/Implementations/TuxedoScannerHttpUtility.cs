@@ -54,7 +54,7 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
         return await SendHttpRequest<R>(
             async (providedToken) =>
             {
-                var dict = HttpUtility.ParseQueryString(requestUri.Query);
+                var dict = System.Web.HttpUtility.ParseQueryString(requestUri.Query);
                 if (dict["auth"] is not null && (providedToken is not null || string.IsNullOrEmpty(dict["auth"])))
                 {
                     var token = providedToken ?? await _preferencesService.GetIdToken();

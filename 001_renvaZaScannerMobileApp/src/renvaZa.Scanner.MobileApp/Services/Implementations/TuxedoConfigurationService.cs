@@ -7,7 +7,7 @@ namespace renvaZa.Scanner.MobileApp.Services
 {
     public class TuxedoConfigurationService : ITuxedoConfigurationService
     {
-        private readonly string _ConfigurationUrl = "https://config.boxoffice.example/app/{0}.app.json";
+        private readonly string _ConfigurationUrl = Environment.GetEnvironmentVariable("RENVAZA_CONFIGURATION_URL") ?? "https://config.boxoffice.example/app/{0}.app.json";
         private readonly string _ScannerConfigurationUrl = "{0}/application/configuration/scanners/.json?auth=";
         
         private readonly IHttpUtility _httpUtility;

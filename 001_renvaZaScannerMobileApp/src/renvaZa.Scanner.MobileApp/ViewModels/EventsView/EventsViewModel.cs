@@ -4,7 +4,7 @@ using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.Utilities;
 using renvaZa.Scanner.MobileApp.Properties;
 using System.Collections.ObjectModel;
-using renvaZa.Scanner.MobileApp.ViewModels.EventView;
+using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
 using CommunityToolkit.Mvvm.ComponentModel;
 using renvaZa.Scanner.DTO;
 using renvaZa.Infrastructure;
@@ -151,11 +151,11 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.EventsView {
 
             try {
                 VMShow[] events = await _eventService.GetByIds(selectedEventIds);
-                string[] sectionIds = await _sectionService.ListByEvents(selectedEventIds);
+                string[] sectionIds = [.. await _sectionService.ListByEvents(selectedEventIds)];
 
                 switch (sectionIds.Count()) {
                     case 1:
-                        await _navigationUtility.GoToScanView(events);
+                        await _navigationUtility.GoToScanView(events, null);
                         break;
                     default:
                         await _navigationUtility.GoToSectionView(events);

@@ -99,7 +99,7 @@ public partial class ScanListItemViewModel : BaseViewModel<ScanListItemViewModel
         }
         catch (HttpRequestException ex)
         {
-            _logService.Error(ex);
+            _logService.Error(ex, ex.Message);
             
             await _alertUtility.Display(
                 Resources.Error,
@@ -108,7 +108,7 @@ public partial class ScanListItemViewModel : BaseViewModel<ScanListItemViewModel
         }
         catch (Exception e)
         {
-            _logService.Error(e);
+            _logService.Error(e, e.Message);
             
             await _alertUtility.Display(
                 Resources.Error,

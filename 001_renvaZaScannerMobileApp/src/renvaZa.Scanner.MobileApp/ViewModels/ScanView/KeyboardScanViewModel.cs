@@ -36,7 +36,7 @@ public partial class KeyboardScanViewModel : BaseViewModel<CurrentlyScanningView
         }
         set
         {
-            _preferencesService.ScanMethod = value ? ScanMethod.KeyboardContinuous : ScanMethod.KeyboardSingle;
+            _preferencesService.ScanMethod = value ? ScanMethod.KeyboardContinuous : ScanMethod.Keyboard;
         }
     }
 

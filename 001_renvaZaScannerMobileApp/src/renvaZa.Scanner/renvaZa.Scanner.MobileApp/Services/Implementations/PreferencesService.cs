@@ -71,7 +71,7 @@ public abstract class BasePreferencesService : IBasePreferencesService
   /// </summary>
   public ShowSearchRequestOrderField SortEventsBy 
   { 
-    get => GetPreference(ShowSearchRequestOrderField.EventDate); 
+    get => GetPreference(ShowSearchRequestOrderField.Date); 
     set => SetPreference(value); 
   }
 
@@ -89,7 +89,7 @@ public abstract class BasePreferencesService : IBasePreferencesService
   /// </summary>
   public ShowSearchRequestFilter FilterEventsBy 
   { 
-    get => GetPreference(ShowSearchRequestFilter.All); 
+    get => GetPreference(ShowSearchRequestFilter.None); 
     set => SetPreference(value); 
   }
 

@@ -188,7 +188,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
 
                 var scanMethod = _preferencesService.ScanMethod;
 
-                if (scanMethod == ScanMethod.Unknown)
+                if (scanMethod == ScanMethod.None)
                 {
                     scanMethod = ScanMethod.Keyboard;
                 }
@@ -316,7 +316,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
 
                     if (message.Action == ScanResultActionMessageAction.PerformScanActivityBypassingSection)
                     {
-                        var result = await _scanService.PerformScanActivity(_eventIds!, message.PerformScanActivityResult!.Scan!.Code!, VMScanDirection.In);
+                        var result = await _scanService.PerformScanActivity(_eventIds!, message.PerformScanActivityResult!.Scan!.Code!, VMScanDirection.In, null);
                         if (result != null)
                         {
                             SetResultView(message.ScannedCode, result);
