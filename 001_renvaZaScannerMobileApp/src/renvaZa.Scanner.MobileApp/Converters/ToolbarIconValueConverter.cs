@@ -1,4 +1,5 @@
 using System.Globalization;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace renvaZa.Scanner.MobileApp.Converters;
 
