@@ -53,7 +53,14 @@ namespace Microsoft.Maui.Hosting
 
         public IServiceProvider Services { get; }
 
-        public static MauiAppBuilder CreateBuilder() => new();
+        /// <summary>As on Android, the app gets a home folder of its own (SpecialFolder.MyDocuments is its Documents).</summary>
+        public static MauiAppBuilder CreateBuilder()
+        {
+            var home = Path.Combine(AppContext.BaseDirectory, "home");
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            return new();
+        }
 
         internal static MauiApp Create(IServiceCollection services)
         {

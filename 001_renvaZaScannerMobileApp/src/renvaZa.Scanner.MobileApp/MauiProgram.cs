@@ -142,7 +142,7 @@ public static class MauiProgram
 
         foreach (var serviceType in services)
             if (!mauiAppBuilder.Services.Any(s => s.ServiceType == serviceType))
-                if (!serviceType.IsInterface)
+                if (!serviceType.IsInterface && !serviceType.IsAbstract)
                     mauiAppBuilder.Services.AddTransient(serviceType);
 
         return mauiAppBuilder;
