@@ -1,7 +1,6 @@
 // The host's side of the MAUI stand-in (no MAUI counterpart): what the Android host and the user do to the app here.
 // Start the app's window, read the current page, answer alerts, raise window lifecycle events, go back, and hand a
 // code to the camera view or to the Quantum sled. Used by stubs/MauiHost and by the tests.
-using System.Collections.Concurrent;
 using Microsoft.Maui.Hosting;
 using ZXing.Net.Maui;
 using ZXing.Net.Maui.Controls;
@@ -20,13 +19,13 @@ namespace Maui.Stubs.Host
         public string Cancel { get; } = cancel;
         public Task<bool> Answered => _answer.Task;
         /// <summary>true taps Accept, false taps Cancel.</summary>
-        public void Answer(bool accept) { if (_answer.TrySetResult(accept && Accept is not null)) Host.Pending.TryRemove(this, out _); }
+        public void Answer(bool accept) { if (_answer.TrySetResult(accept && Accept is not null)) lock (Host.Pending) Host.Pending.Remove(this); }
         public override string ToString() => $"{Title}: {Message} [{(Accept is null ? "" : Accept + " / ")}{Cancel}]";
     }
 
     public static class Host
     {
-        internal static readonly ConcurrentDictionary<Alert, byte> Pending = new();
+        internal static readonly List<Alert> Pending = new();
         static Window? _window;
 
         /// <summary>Where the stand-ins print (PhoneDialer). Console by default.</summary>
@@ -73,20 +72,21 @@ namespace Maui.Stubs.Host
         /// <summary>Shows an alert: by default it waits, pending, for an answer. Replace it to answer alerts another way.</summary>
         public static Func<Alert, Task<bool>> AlertHandler { get; set; } = alert =>
         {
-            Pending[alert] = 0;
+            lock (Pending) Pending.Add(alert);
             return alert.Answered;
         };
 
         public static event Action<Alert>? AlertShown;
 
-        public static IReadOnlyList<Alert> PendingAlerts => Pending.Keys.ToArray();
+        /// <summary>The alerts on screen, oldest first.</summary>
+        public static IReadOnlyList<Alert> PendingAlerts { get { lock (Pending) return Pending.ToArray(); } }
 
-        /// <summary>Waits for an alert that is still unanswered.</summary>
+        /// <summary>Waits for the oldest alert that is still unanswered.</summary>
         public static async Task<Alert> NextAlert(int timeoutMs = 10000)
         {
             for (var waited = 0; ; waited += 20)
             {
-                if (Pending.Keys.FirstOrDefault() is { } alert) return alert;
+                if (PendingAlerts.FirstOrDefault() is { } alert) return alert;
                 if (waited > timeoutMs) throw new TimeoutException("No alert shown");
                 await Task.Delay(20);
             }
