@@ -61,8 +61,15 @@ public sealed class AppSession : IAsyncDisposable
         login.Username = username;
         login.Password = password;
         await Run(login, nameof(LoginViewModel.LoginCommand));
-        return await Host.WaitForPage<EventsView>();
+        var events = await Host.WaitForPage<EventsView>();
+        await Until(() => !Busy(events.BindingContext));
+        return events;
     }
+
+    /// <summary>A view model still loading or working (its calls to the server not done).</summary>
+    public static bool Busy(object? viewModel) =>
+        viewModel?.GetType().GetProperty("IsWorking")?.GetValue(viewModel) is true ||
+        viewModel?.GetType().GetProperty("IsLoading")?.GetValue(viewModel) is true;
 
     public static async Task Until(Func<bool> condition, int timeoutMs = 10000)
     {
@@ -75,6 +82,7 @@ public sealed class AppSession : IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        await Until(() => !Busy(Host.CurrentPage?.BindingContext), 40000);
         if (Shell.Current is { } shell) await shell.GoToAsync("///login");
         foreach (var alert in Host.PendingAlerts) alert.Answer(false);
         App.Dispose();

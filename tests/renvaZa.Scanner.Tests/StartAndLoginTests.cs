@@ -4,6 +4,7 @@ using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.ViewModels;
 using renvaZa.Scanner.MobileApp.Views;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
 using Xunit;
 
 namespace renvaZa.Scanner.Tests;
@@ -29,5 +30,56 @@ public class StartAndLoginTests
         var preferences = session.App.Services.GetRequiredService<IPreferencesService>();
         Assert.Equal(session.ServerUrl + "/api/", preferences.ApiUrl);
         Assert.False(string.IsNullOrEmpty(await preferences.GetIdToken()));
+    }
+
+    [Fact]
+    public async Task A_remembered_password_comes_back_on_the_next_visit()
+    {
+        await using var session = await AppSession.Start();
+        AppSession.Vm<LoginViewModel>().SavePassword = true;
+        await AppSession.Login();
+
+        await Shell.Current.GoToAsync("///login");
+
+        Assert.Equal("scan1234", AppSession.Vm<LoginViewModel>().Password);
+    }
+
+    [Theory]
+    [InlineData("scanner", "wrong", nameof(Resources.LoginErrorMessage))]
+    [InlineData("vendeur", "vente1234", nameof(Resources.InsufficientPermissions))]
+    [InlineData("ancien", "ancien1234", nameof(Resources.InsufficientPermissions))]
+    public async Task A_refused_login_shows_why_and_stays_on_the_login_page(string username, string password, string message)
+    {
+        await using var session = await AppSession.Start();
+        var login = AppSession.Vm<LoginViewModel>();
+        login.UrlPrefix = "demo";
+        login.Username = username;
+        Assert.False(login.LoginCommand.CanExecute(null));
+        login.Password = password;
+
+        var running = AppSession.Run(login, nameof(LoginViewModel.LoginCommand));
+        var alert = await Host.NextAlert();
+        alert.Answer(false);
+        await running;
+
+        Assert.Equal(Resources.ResourceManager.GetString(message), alert.Message);
+        Assert.IsType<LoginView>(Host.CurrentPage);
+    }
+
+    [Fact]
+    public async Task An_unknown_prefix_is_a_login_error()
+    {
+        await using var session = await AppSession.Start();
+
+        var login = AppSession.Vm<LoginViewModel>();
+        login.UrlPrefix = "nowhere";
+        login.Username = "scanner";
+        login.Password = "scan1234";
+        var running = AppSession.Run(login, nameof(LoginViewModel.LoginCommand));
+        var alert = await Host.NextAlert(60000);
+        alert.Answer(false);
+        await running;
+
+        Assert.Equal(Resources.LoginErrorMessage, alert.Message);
     }
 }
