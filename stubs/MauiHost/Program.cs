@@ -12,8 +12,9 @@ using ZXing.Net.Maui;
 const string Help = """
     show                       the page on screen, its view model's values and commands, and the views it holds
     set Prop value             type in an entry / flip a switch: sets a bound property (string, bool, int, enum)
-    run Command [param]        tap a button: runs a bound command (refused when disabled)
+    run Command [param]        tap a button: runs a bound command (refused when disabled); List[i].Command: a row's button
     pick Index [List]          tap an item of a bound list: SelectedItem / SelectedItems, then the selection command
+    tap Handler                tap a gesture recognizer: runs the page's Tapped handler that the XAML names
     answer yes|no              answer the alert on screen
     back                       the back button
     sleep | resume             the app goes to the background / comes back
@@ -49,6 +50,7 @@ while (true)
             case "set": Set(arg); break;
             case "run": Run(arg); break;
             case "pick": Pick(arg); break;
+            case "tap": Tap(arg); break;
             case "answer": Answer(arg); break;
             case "back": if (!Host.Back()) Console.WriteLine("[host] nowhere to go back to"); break;
             case "sleep": Host.Sleep(); break;
@@ -183,11 +185,21 @@ static void Execute(ICommand command, object? parameter, string name)
 static void Run(string arg)
 {
     var parts = arg.Split(' ', 2);
-    var name = parts[0].EndsWith("Command", StringComparison.Ordinal) ? parts[0] : parts[0] + "Command";
-    var (model, property) = Find(name, p => typeof(ICommand).IsAssignableFrom(p.PropertyType));
+    var path = parts[0].Split('.');
+    var name = path[^1].EndsWith("Command", StringComparison.Ordinal) ? path[^1] : path[^1] + "Command";
+    var (model, property) = path.Length == 1 ? Find(name, p => typeof(ICommand).IsAssignableFrom(p.PropertyType)) : Row(path[0], name);
     var command = (ICommand)property.GetValue(model)!;
     var parameter = parts.Length > 1 ? ConvertTo(parts[1], ParameterType(command) ?? typeof(string)) : null;
     Execute(command, parameter, name);
+}
+
+// "List[i]": the item of a bound list shown in row i, and its command (a button in the row's template).
+static (object Model, PropertyInfo Property) Row(string row, string command)
+{
+    var list = row.TrimEnd(']').Split('[');
+    var (model, property) = Find(list[0], p => typeof(IEnumerable).IsAssignableFrom(p.PropertyType));
+    var item = ((IEnumerable)property.GetValue(model)!).Cast<object>().ElementAt(int.Parse(list[1], CultureInfo.InvariantCulture));
+    return (item, item.GetType().GetProperty(command) ?? throw new InvalidOperationException($"no {command} on row {row}"));
 }
 
 // A CollectionView / Picker bound to a list of the view model: the item becomes the SelectedItem (or joins
@@ -219,6 +231,15 @@ static void Pick(string arg)
             && (p.Name == "SelectionChangedCommand" || p.Name.StartsWith("Select", StringComparison.Ordinal) && !p.Name.StartsWith("Selection", StringComparison.Ordinal)))
         .Select(p => (p.Name, Command: (ICommand?)p.GetValue(vm))).FirstOrDefault(c => c.Command is not null);
     if (command.Command is { } c) Execute(c, IsGeneric(c) ? item : null, command.Name);
+}
+
+// A TapGestureRecognizer's Tapped="Handler": the XAML wires it to the page's own method, which the generator leaves out.
+static void Tap(string handler)
+{
+    var page = Host.CurrentPage ?? throw new InvalidOperationException("nothing on screen");
+    var method = page.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, [typeof(object), typeof(EventArgs)])
+        ?? throw new InvalidOperationException($"no handler {handler} on {page.GetType().Name}");
+    method.Invoke(page, [page, EventArgs.Empty]);
 }
 
 static void Answer(string arg)
