@@ -13,11 +13,14 @@ namespace Microsoft.Maui.ApplicationModel
     {
         public static bool IsMainThread => true;
 
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        // One main thread: what runs on it never runs at once (a hub callback and a command may both post work).
+        static readonly object Gate = new();
+
+        public static void BeginInvokeOnMainThread(Action action) { lock (Gate) action(); }
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {
-            try { action(); return Task.CompletedTask; }
+            try { lock (Gate) action(); return Task.CompletedTask; }
             catch (Exception e) { return Task.FromException(e); }
         }
 
