@@ -138,10 +138,6 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
                 done = retry >= 10;
                 await Task.Delay(TimeSpan.FromMilliseconds(250));
             }
-            catch
-            {
-                done = true;
-            }
         } while (!done);
     }
 
