@@ -77,6 +77,7 @@ public class PreferencesAndSessionTests
         Assert.Equal(serverUp, files.All(f => !File.Exists(f)));
         Assert.Equal(serverUp ? files.Length : 0,
             Directory.Exists(serverLogs) ? Directory.GetFiles(serverLogs, "*", SearchOption.AllDirectories).Length : 0);
+        if (serverUp) Directory.Delete(serverLogs, true);
     }
 
     [Theory]
