@@ -6,6 +6,9 @@ using Microsoft.Maui.Hosting;
 using Microsoft.Maui.Storage;
 using renvaZa.Scanner.MobileApp;
 using renvaZa.Scanner.MobileApp.ViewModels;
+using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
+using renvaZa.Scanner.MobileApp.ViewModels.ScanView;
+using renvaZa.Scanner.MobileApp.ViewModels.SectionsView;
 using renvaZa.Scanner.MobileApp.Views;
 using Xunit;
 
@@ -64,6 +67,25 @@ public sealed class AppSession : IAsyncDisposable
         var events = await Host.WaitForPage<EventsView>();
         await Until(() => !Busy(events.BindingContext));
         return events;
+    }
+
+    /// <summary>From the events page: taps a show, picks the section when the sections page comes, and waits for the scan
+    /// page with its device view.</summary>
+    public static async Task<ScanViewModel> OpenScanPage(string showId, string section = "All sections")
+    {
+        var events = Vm<EventsViewModel>();
+        await Until(() => !Busy(events));
+        events.SelectedItem = events.Events.Single(e => e.Id == showId);
+        await Run(events, nameof(EventsViewModel.SelectionChangedCommand));
+        if (Host.CurrentPage is SectionsView)
+        {
+            var sections = Vm<SectionsViewModel>();
+            await Until(() => !sections.IsWorking && sections.Sections.Count > 0);
+            await Run(sections, nameof(SectionsViewModel.SelectSectionCommand), section);
+        }
+        var scan = (ScanViewModel)(await Host.WaitForPage<ScanView>()).BindingContext!;
+        await Until(() => scan.ScannerDeviceView?.Content != null);
+        return scan;
     }
 
     /// <summary>A view model still loading or working (its calls to the server not done).</summary>

@@ -23,15 +23,6 @@ public class PreferencesAndSessionTests
         return AppSession.Vm<PreferencesViewModel>();
     }
 
-    static async Task<ScanViewModel> OpenScanPage(string showId)
-    {
-        var events = AppSession.Vm<EventsViewModel>();
-        await AppSession.Until(() => !AppSession.Busy(events));
-        events.SelectedItem = events.Events.Single(e => e.Id == showId);
-        await AppSession.Run(events, nameof(EventsViewModel.SelectionChangedCommand));
-        return (ScanViewModel)(await Host.WaitForPage<ScanView>()).BindingContext!;
-    }
-
     [Fact]
     public async Task Preferences_are_kept_and_used_by_the_camera_the_scans_and_the_autonomous_mode()
     {
@@ -48,7 +39,7 @@ public class PreferencesAndSessionTests
         Assert.Equal(("Porte-Nord", true, 2, false, true),
             (again.ScannerName, again.AutonomousModeEnabled, again.AutonomousModeTimer, again.CodeQrCode, again.CodeCode128));
         Assert.True(Host.Back());
-        var scan = await OpenScanPage("show-jazz");
+        var scan = await AppSession.OpenScanPage("show-jazz");
 
         Assert.False(Host.Camera("3001", BarcodeFormat.QrCode));
         Assert.True(Host.Camera("3001", BarcodeFormat.Code128));
@@ -121,7 +112,7 @@ public class PreferencesAndSessionTests
     {
         await using var session = await AppSession.Start();
         await AppSession.Login();
-        var scan = await OpenScanPage("show-jazz");
+        var scan = await AppSession.OpenScanPage("show-jazz");
         var counts = (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView.Content.BindingContext!;
         await AppSession.Until(() => counts.TicketsSoldCount == 2);
         var sled = session.App.Services.GetRequiredService<IQuantumScanner>();

@@ -11,7 +11,6 @@ using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.Utilities;
 using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
 using renvaZa.Scanner.MobileApp.ViewModels.ScanView;
-using renvaZa.Scanner.MobileApp.ViewModels.SectionsView;
 using renvaZa.Scanner.MobileApp.Views;
 using Xunit;
 
@@ -23,17 +22,8 @@ public class ScanJobsTests
     /// <summary>Logs in, taps the gala and picks a section: the scan page with its header and device view.</summary>
     static async Task<ScanViewModel> OpenScanPage(string section = "All sections")
     {
-        var events = (EventsViewModel)(await AppSession.Login()).BindingContext!;
-        events.SelectedItem = events.Events.Single(e => e.Id == "show-gala");
-        await AppSession.Run(events, nameof(EventsViewModel.SelectionChangedCommand));
-        await Host.WaitForPage<SectionsView>();
-        var sections = AppSession.Vm<SectionsViewModel>();
-        await AppSession.Until(() => !sections.IsWorking && sections.Sections.Count > 0);
-        await AppSession.Run(sections, nameof(SectionsViewModel.SelectSectionCommand), section);
-        await Host.WaitForPage<ScanView>();
-        var scan = AppSession.Vm<ScanViewModel>();
-        await AppSession.Until(() => scan.ScannerDeviceView?.Content != null);
-        return scan;
+        await AppSession.Login();
+        return await AppSession.OpenScanPage("show-gala", section);
     }
 
     static CurrentlyScanningViewModel Header(ScanViewModel scan) =>

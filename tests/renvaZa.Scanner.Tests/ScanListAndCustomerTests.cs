@@ -10,7 +10,6 @@ using renvaZa.Scanner.MobileApp.ViewModels;
 using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
 using renvaZa.Scanner.MobileApp.ViewModels.ScanListView;
 using renvaZa.Scanner.MobileApp.ViewModels.ScanView;
-using renvaZa.Scanner.MobileApp.ViewModels.SectionsView;
 using renvaZa.Scanner.MobileApp.Views;
 using Xunit;
 
@@ -21,15 +20,8 @@ public class ScanListAndCustomerTests
     /// <summary>Logs in, picks show-gala and "All sections", then the scan page's ScanListCommand.</summary>
     private static async Task<ScanListViewModel> OpenScanList()
     {
-        var events = (EventsViewModel)(await AppSession.Login()).BindingContext!;
-        events.SelectedItem = events.Events.Single(e => e.Id == "show-gala");
-        await AppSession.Run(events, nameof(EventsViewModel.SelectionChangedCommand));
-        await Host.WaitForPage<SectionsView>();
-        await AppSession.Until(() => AppSession.Vm<SectionsViewModel>().Sections.Count > 0);
-        var sections = AppSession.Vm<SectionsViewModel>();
-        await AppSession.Run(sections, nameof(SectionsViewModel.SelectSectionCommand), sections.Sections[0]);
-        await Host.WaitForPage<ScanView>();
-        await AppSession.Run(AppSession.Vm<ScanViewModel>(), nameof(ScanViewModel.ScanListCommand));
+        await AppSession.Login();
+        await AppSession.Run(await AppSession.OpenScanPage("show-gala"), nameof(ScanViewModel.ScanListCommand));
         await Host.WaitForPage<ScanListView>();
         var list = AppSession.Vm<ScanListViewModel>();
         await AppSession.Until(() => list.List.Count > 0 && !list.IsWorking);
