@@ -53,12 +53,14 @@ namespace Microsoft.Maui.Hosting
 
         public IServiceProvider Services { get; }
 
+        /// <summary>The app's home folder: its Documents, and the values it keeps (Preferences, SecureStorage).</summary>
+        internal static string Home => Path.Combine(AppContext.BaseDirectory, "home");
+
         /// <summary>As on Android, the app gets a home folder of its own (SpecialFolder.MyDocuments is its Documents).</summary>
         public static MauiAppBuilder CreateBuilder()
         {
-            var home = Path.Combine(AppContext.BaseDirectory, "home");
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Home);
             return new();
         }
 

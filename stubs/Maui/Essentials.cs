@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Maui Essentials (ApplicationModel, Devices, Storage, Networking): a plain device. Preferences
-// and SecureStorage live in memory, MainThread runs the action at once, app files come from the app's output folder.
-using System.Collections.Concurrent;
+// and SecureStorage are kept in a file each in the app's home folder and survive a restart, MainThread runs the action
+// at once, app files come from the app's output folder.
+using System.Text.Json;
 using Maui.Stubs.Host;
 
 namespace Microsoft.Maui.ApplicationModel
@@ -147,7 +148,7 @@ namespace Microsoft.Maui.Storage
         void Clear(string? sharedName = null);
     }
 
-    /// <summary>Preferences kept in memory for the life of the process.</summary>
+    /// <summary>Preferences kept in the app's home folder (preferences.json).</summary>
     public static class Preferences
     {
         public static IPreferences Default { get; } = new Store();
@@ -161,29 +162,79 @@ namespace Microsoft.Maui.Storage
 
         sealed class Store : IPreferences
         {
-            readonly ConcurrentDictionary<string, object> _values = new();
+            readonly KeptValues _values = new("preferences.json");
 
-            public T Get<T>(string key, T defaultValue, string? sharedName = null) => _values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
-
-            public void Set<T>(string key, T value, string? sharedName = null)
-            {
-                if (value is null) _values.TryRemove(key, out _);
-                else _values[key] = value;
-            }
-
+            public T Get<T>(string key, T defaultValue, string? sharedName = null) => _values.Get(key, defaultValue);
+            public void Set<T>(string key, T value, string? sharedName = null) => _values.Set(key, value);
             public void Clear(string? sharedName = null) => _values.Clear();
         }
     }
 
-    /// <summary>Secure storage kept in memory for the life of the process.</summary>
+    /// <summary>Secure storage kept in the app's home folder (securestorage.json).</summary>
     public static class SecureStorage
     {
-        static readonly ConcurrentDictionary<string, string> Values = new();
+        static readonly KeptValues Values = new("securestorage.json");
 
-        public static Task<string?> GetAsync(string key) => Task.FromResult(Values.TryGetValue(key, out var v) ? v : null);
-        public static Task SetAsync(string key, string value) { Values[key] = value; return Task.CompletedTask; }
-        public static bool Remove(string key) => Values.TryRemove(key, out _);
+        public static Task<string?> GetAsync(string key) => Task.FromResult(Values.Get<string?>(key, null));
+        public static Task SetAsync(string key, string value) { Values.Set(key, value); return Task.CompletedTask; }
+        public static bool Remove(string key) => Values.Remove(key);
         public static void RemoveAll() => Values.Clear();
+    }
+
+    /// <summary>Values the app keeps on the device: a JSON file in its home folder, read at first use and written at each
+    /// change. They come back as the string, bool or int they were set as.</summary>
+    sealed class KeptValues(string fileName)
+    {
+        readonly string _path = Path.Combine(Microsoft.Maui.Hosting.MauiApp.Home, fileName);
+        Dictionary<string, object>? _values;
+
+        Dictionary<string, object> Values => _values ??= File.Exists(_path)
+            ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(_path))!.ToDictionary(p => p.Key, p => Read(p.Value))
+            : [];
+
+        static object Read(JsonElement value) => value.ValueKind switch
+        {
+            JsonValueKind.True or JsonValueKind.False => value.GetBoolean(),
+            JsonValueKind.Number => value.GetInt32(),
+            _ => value.GetString()!,
+        };
+
+        public T Get<T>(string key, T defaultValue)
+        {
+            lock (this) return Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+        }
+
+        /// <summary>Sets the value, or removes it when null.</summary>
+        public void Set(string key, object? value)
+        {
+            lock (this)
+            {
+                if (value is null) Values.Remove(key);
+                else Values[key] = value;
+                Save();
+            }
+        }
+
+        public bool Remove(string key)
+        {
+            lock (this)
+            {
+                var removed = Values.Remove(key);
+                Save();
+                return removed;
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this) { Values.Clear(); Save(); }
+        }
+
+        void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(_path)!);
+            File.WriteAllText(_path, JsonSerializer.Serialize(Values));
+        }
     }
 
     public static class FileSystem

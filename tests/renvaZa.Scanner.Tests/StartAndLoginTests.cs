@@ -1,10 +1,10 @@
 using Maui.Stubs.Host;
+using renvaZa.Scanner.MobileApp;
 using renvaZa.Scanner.MobileApp.Properties;
 using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.ViewModels;
 using renvaZa.Scanner.MobileApp.Views;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui.Controls;
 using Xunit;
 
 namespace renvaZa.Scanner.Tests;
@@ -33,15 +33,19 @@ public class StartAndLoginTests
     }
 
     [Fact]
-    public async Task A_remembered_password_comes_back_on_the_next_visit()
+    public async Task A_remembered_password_comes_back_on_the_next_start()
     {
         await using var session = await AppSession.Start();
         AppSession.Vm<LoginViewModel>().SavePassword = true;
         await AppSession.Login();
+        Host.Raise(WindowEvent.Destroying);
+        session.App.Dispose();
 
-        await Shell.Current.GoToAsync("///login");
+        using var restarted = MauiProgram.CreateMauiApp(null);
+        Host.Start(restarted);
 
-        Assert.Equal("scan1234", AppSession.Vm<LoginViewModel>().Password);
+        var login = AppSession.Vm<LoginViewModel>();
+        Assert.Equal(("demo", "scanner", true, "scan1234"), (login.UrlPrefix, login.Username, login.SavePassword, login.Password));
     }
 
     [Theory]
