@@ -17,11 +17,14 @@ namespace renvaZa.Scanner.Tests;
 
 public class ScanListAndCustomerTests
 {
-    /// <summary>Logs in, picks show-gala and "All sections", then the scan page's ScanListCommand.</summary>
+    /// <summary>Logs in, picks show-gala and "All sections", waits for the header's counts, then the scan page's ScanListCommand.</summary>
     private static async Task<ScanListViewModel> OpenScanList()
     {
         await AppSession.Login();
-        await AppSession.Run(await AppSession.OpenScanPage("show-gala"), nameof(ScanViewModel.ScanListCommand));
+        var scan = await AppSession.OpenScanPage("show-gala");
+        var header = (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView!.Content!.BindingContext!;
+        await AppSession.Until(() => header.TicketsSoldCount > 0); // as a person sees the counts before leaving the page
+        await AppSession.Run(scan, nameof(ScanViewModel.ScanListCommand));
         await Host.WaitForPage<ScanListView>();
         var list = AppSession.Vm<ScanListViewModel>();
         await AppSession.Until(() => list.List.Count > 0 && !list.IsWorking);
