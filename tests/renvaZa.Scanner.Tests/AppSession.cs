@@ -88,6 +88,10 @@ public sealed class AppSession : IAsyncDisposable
         return scan;
     }
 
+    /// <summary>The scan page's header (its counts and the section it scans).</summary>
+    public static CurrentlyScanningViewModel Header(ScanViewModel scan) =>
+        (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView!.Content!.BindingContext!;
+
     /// <summary>A view model still loading or working (its calls to the server not done).</summary>
     public static bool Busy(object? viewModel) =>
         viewModel?.GetType().GetProperty("IsWorking")?.GetValue(viewModel) is true ||

@@ -32,7 +32,7 @@ public class EventsSortAndSectionsTests
         await Host.WaitForPage<ScanView>();
         var scan = AppSession.Vm<ScanViewModel>();
         await AppSession.Until(() => scan.CurrentlyScanningContentView?.Content != null);
-        return ((CurrentlyScanningViewModel)scan.CurrentlyScanningContentView!.Content!.BindingContext!).CurrentlyScanningSection;
+        return AppSession.Header(scan).CurrentlyScanningSection;
     }
 
     [Fact]

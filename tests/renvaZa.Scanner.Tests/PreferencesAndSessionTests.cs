@@ -113,7 +113,7 @@ public class PreferencesAndSessionTests
         await using var session = await AppSession.Start();
         await AppSession.Login();
         var scan = await AppSession.OpenScanPage("show-jazz");
-        var counts = (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView.Content.BindingContext!;
+        var counts = AppSession.Header(scan);
         await AppSession.Until(() => counts.TicketsSoldCount == 2);
         var sled = session.App.Services.GetRequiredService<IQuantumScanner>();
 

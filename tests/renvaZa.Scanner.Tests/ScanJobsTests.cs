@@ -26,9 +26,6 @@ public class ScanJobsTests
         return await AppSession.OpenScanPage("show-gala", section);
     }
 
-    static CurrentlyScanningViewModel Header(ScanViewModel scan) =>
-        (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView!.Content!.BindingContext!;
-
     /// <summary>The result view shown after <paramref name="previous"/>, once the scan page is no longer working.</summary>
     static async Task<ScanResultViewModel> Result(ScanViewModel scan, ScanResultViewModel? previous = null)
     {
@@ -147,7 +144,7 @@ public class ScanJobsTests
     {
         await using var session = await AppSession.Start();
         var scan = await OpenScanPage("Parterre");
-        var header = Header(scan);
+        var header = AppSession.Header(scan);
         await AppSession.Until(() => header.TicketsSoldCount > 0);
         var (scanned, inSection) = (header.TicketsScannedCount, header.TicketsScannedInSectionCount);
 

@@ -22,7 +22,7 @@ public class ScanListAndCustomerTests
     {
         await AppSession.Login();
         var scan = await AppSession.OpenScanPage("show-gala");
-        var header = (CurrentlyScanningViewModel)scan.CurrentlyScanningContentView!.Content!.BindingContext!;
+        var header = AppSession.Header(scan);
         await AppSession.Until(() => header.TicketsSoldCount > 0); // as a person sees the counts before leaving the page
         await AppSession.Run(scan, nameof(ScanViewModel.ScanListCommand));
         await Host.WaitForPage<ScanListView>();
