@@ -44,7 +44,7 @@ public class ScanListAndCustomerTests
         await AppSession.Run(list, nameof(ScanListViewModel.SelectCommand));
         await Host.WaitForPage<CustomerInformationsView>();
         var customer = AppSession.Vm<CustomerInformationsViewModel>();
-        await AppSession.Until(() => customer.ContactNotFound || customer.ContactName != null);
+        await AppSession.Until(() => customer.ContactNotFound || customer.City != null);
         return customer;
     }
 
