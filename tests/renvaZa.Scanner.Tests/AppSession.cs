@@ -32,14 +32,17 @@ public sealed class AppSession : IAsyncDisposable
     public MauiApp App { get; }
     public string ServerUrl => Server.Urls.Single();
 
-    public static async Task<AppSession> Start(params string[] serverArgs)
+    public static Task<AppSession> Start(params string[] serverArgs) => StartWith(null, serverArgs);
+
+    /// <summary>Start, with <paramref name="configure"/> handed to MauiProgram.CreateMauiApp.</summary>
+    public static async Task<AppSession> StartWith(Action<MauiAppBuilder>? configure, params string[] serverArgs)
     {
         var server = await TuxedoServer.Program.StartAsync(["--urls", "http://127.0.0.1:0", .. serverArgs]);
         Environment.SetEnvironmentVariable("RENVAZA_CONFIGURATION_URL", server.Urls.Single() + "/app/{0}.app.json");
         Preferences.Default.Clear();
         SecureStorage.RemoveAll();
 
-        var app = MauiProgram.CreateMauiApp(null);
+        var app = MauiProgram.CreateMauiApp(configure);
         Host.Start(app);
         return new AppSession(server, app);
     }

@@ -3,6 +3,7 @@ using System.Text.Json.Serialization;
 using renvaZa.Infrastructure;
 using renvaZa.Scanner.DTO;
 using renvaZa.Scanner.DTO.Requests.Scan;
+using renvaZa.Scanner.MobileApp.Utilities;
 using Xunit;
 
 namespace renvaZa.Scanner.Tests;
@@ -50,11 +51,22 @@ public class LibraryRulesTests
     }
 
     [Fact]
+    public async Task A_debounced_task_is_awaited_to_its_end_and_its_error_reaches_the_caller()
+    {
+        Func<Task> fails = async () => { await Task.Delay(50); throw new InvalidOperationException(); };
+        Func<int, Task> failsWith = async _ => { await Task.Delay(50); throw new InvalidOperationException(); };
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => fails.Debounce(10)());
+        await Assert.ThrowsAsync<InvalidOperationException>(() => failsWith.Debounce(10)(1));
+    }
+
+    [Fact]
     public void Argument_checks_refuse_what_the_callers_cannot_use()
     {
         string missing = null;
         Assert.Equal("missing", Assert.Throws<ArgumentNullException>(() => missing.NotNull()).ParamName);
         Assert.Throws<ArgumentException>(() => " ".NotNullOrWhiteSpace());
-        Assert.Null(Array.Empty<string>().NotNullOrEmpty());
+        Assert.Throws<ArgumentException>(() => Array.Empty<string>().NotNullOrEmpty());
+        Assert.Throws<ArgumentException>(() => ((string[])null).NotNullOrEmpty());
     }
 }

@@ -53,21 +53,27 @@ public class PreferencesAndSessionTests
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public async Task Uploaded_logs_go_to_the_server_and_are_deleted_a_failed_upload_keeps_them(bool serverUp)
+    public async Task Uploaded_logs_go_to_the_server_and_older_ones_are_deleted_a_failed_upload_keeps_them(bool serverUp)
     {
         var serverLogs = Path.Combine(Path.GetTempPath(), "renvaza-tests-logs-" + Guid.NewGuid().ToString("N"));
         await using var session = await AppSession.Start("--logsFolder", serverLogs);
         await AppSession.Login();
-        var files = Directory.GetFiles(session.App.Services.GetRequiredService<LoggerConfigurations>().BaseLogFolder);
-        Assert.NotEmpty(files);
+        var folder = session.App.Services.GetRequiredService<LoggerConfigurations>().BaseLogFolder;
+        var older = Path.Combine(folder, "scanner-log20000101.txt");
+        File.WriteAllText(older, "an older day\n");
+        File.SetLastWriteTimeUtc(older, DateTime.UtcNow.AddDays(-1));
+        var files = Directory.GetFiles(folder);
+        Assert.True(files.Length > 1);
         var preferences = await OpenPreferences();
         if (!serverUp) await session.Server.StopAsync();
 
         await AppSession.Run(preferences, nameof(PreferencesViewModel.UploadAllLogsCommand));
 
-        Assert.Equal(serverUp, files.All(f => !File.Exists(f)));
+        // The day's log, which the app still writes to, is sent but kept.
+        Assert.Equal(serverUp ? files.Except([older]) : files, files.Where(File.Exists));
         Assert.Equal(serverUp ? files.Length : 0,
             Directory.Exists(serverLogs) ? Directory.GetFiles(serverLogs, "*", SearchOption.AllDirectories).Length : 0);
+        File.Delete(older);
         if (serverUp) Directory.Delete(serverLogs, true);
     }
 

@@ -9,6 +9,7 @@ using renvaZa.Scanner.MobileApp.Model.Messaging;
 using renvaZa.Scanner.MobileApp.Properties;
 using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.Utilities;
+using renvaZa.Scanner.MobileApp.Utilities.Implementations;
 using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
 using renvaZa.Scanner.MobileApp.ViewModels.ScanView;
 using renvaZa.Scanner.MobileApp.Views;
@@ -128,6 +129,30 @@ public class ScanJobsTests
         Assert.Equal(string.Format(Resources.InOutCount, 1, 0), result.StatusSubText);
         Assert.Equal(session.App.Services.GetRequiredService<IResourceUtilities>().Colors.DarkGreen, result.BackgroundColor);
         await AppSession.Until(() => Host.Plays == plays + 1);
+    }
+
+    /// <summary>An audio manager that fails once, as a sound that can't be read yet.</summary>
+    sealed class FailsOnce : Plugin.Maui.Audio.IAudioManager
+    {
+        bool _failed;
+
+        public Plugin.Maui.Audio.IAudioPlayer CreatePlayer(Stream audioStream)
+        {
+            if (!_failed && (_failed = true)) throw new IOException("busy");
+            return Plugin.Maui.Audio.AudioManager.Current.CreatePlayer(audioStream);
+        }
+    }
+
+    [Fact]
+    public async Task Sounds_that_failed_to_load_are_loaded_at_the_next_beep()
+    {
+        var beep = new DefaultBeepUtility(new FailsOnce());
+        await Assert.ThrowsAsync<IOException>(beep.Error);
+        var plays = Host.Plays;
+
+        await beep.Warning();
+
+        Assert.Equal(plays + 1, Host.Plays);
     }
 
     static async Task<ScanResultViewModel> UseSled(ScanViewModel scan)

@@ -3,6 +3,7 @@ using renvaZa.Scanner.MobileApp;
 using renvaZa.Scanner.MobileApp.Properties;
 using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.ViewModels;
+using renvaZa.Scanner.MobileApp.ViewModels.EventsView;
 using renvaZa.Scanner.MobileApp.Views;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -30,6 +31,28 @@ public class StartAndLoginTests
         var preferences = session.App.Services.GetRequiredService<IPreferencesService>();
         Assert.Equal(session.ServerUrl + "/api/", preferences.ApiUrl);
         Assert.False(string.IsNullOrEmpty(await preferences.GetIdToken()));
+    }
+
+    /// <summary>What a server that streams its JSON (chunked) answers: no Content-Length.</summary>
+    sealed class Streamed : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var response = await base.SendAsync(request, cancellationToken);
+            response.Content.Headers.ContentLength = null;
+            return response;
+        }
+    }
+
+    [Fact]
+    public async Task Login_and_the_events_read_answers_that_carry_no_content_length()
+    {
+        await using var session = await AppSession.StartWith(app =>
+            app.Services.ConfigureHttpClientDefaults(http => http.AddHttpMessageHandler(() => new Streamed())));
+
+        var events = (EventsViewModel)(await AppSession.Login()).BindingContext!;
+
+        Assert.Equal(4, events.Events.Count);
     }
 
     [Fact]
@@ -80,7 +103,7 @@ public class StartAndLoginTests
         login.Username = "scanner";
         login.Password = "scan1234";
         var running = AppSession.Run(login, nameof(LoginViewModel.LoginCommand));
-        var alert = await Host.NextAlert(60000);
+        var alert = await Host.NextAlert(5000); // a 404 is not retried
         alert.Answer(false);
         await running;
 

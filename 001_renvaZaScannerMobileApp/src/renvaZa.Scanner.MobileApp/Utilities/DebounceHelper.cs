@@ -31,7 +31,7 @@ public static class DebounceHelper
 
             return Task.Delay(milliseconds, cancelTokenSource.Token)
                 .ContinueWith(t =>
-                    t.IsCompleted && !t.IsFaulted && !t.IsCanceled ? func(arg) : Task.CompletedTask, TaskScheduler.Default);
+                    t.IsCompleted && !t.IsFaulted && !t.IsCanceled ? func(arg) : Task.CompletedTask, TaskScheduler.Default).Unwrap();
         };
     }
 
@@ -46,7 +46,7 @@ public static class DebounceHelper
 
             return Task.Delay(milliseconds, cancelTokenSource.Token)
                 .ContinueWith(t =>
-                    t.IsCompleted && !t.IsFaulted && !t.IsCanceled ? func() : Task.CompletedTask, TaskScheduler.Default);
+                    t.IsCompleted && !t.IsFaulted && !t.IsCanceled ? func() : Task.CompletedTask, TaskScheduler.Default).Unwrap();
         };
     }
 }

@@ -38,7 +38,7 @@ namespace renvaZa.Infrastructure
             if (value == null ||
                 value.Length == 0)
             {
-                return null;
+                throw new ArgumentException(name);
             }
 
             return value;

@@ -7,6 +7,7 @@ public class DefaultBeepUtility : IBeepUtility
 {
     private readonly IAudioManager _audioManager;
     private bool _loaded = false;
+    private readonly SemaphoreSlim _loading = new(1, 1);
 
     private IAudioPlayer _error;
     private IAudioPlayer _info;
@@ -43,24 +44,32 @@ public class DefaultBeepUtility : IBeepUtility
 
     private async Task LoadSounds()
     {
-        if(_loaded)
+        await _loading.WaitAsync();
+        try
         {
-            return;
+            if(_loaded)
+            {
+                return;
+            }
+            var errorStream = await FileSystem.OpenAppPackageFileAsync("error.wav");
+            var infoStream = await FileSystem.OpenAppPackageFileAsync("info.wav");
+            var questionStream = await FileSystem.OpenAppPackageFileAsync("question.wav");
+            var warningStream = await FileSystem.OpenAppPackageFileAsync("warning2.wav");
+
+            _error = _audioManager.CreatePlayer(errorStream);
+            _info = _audioManager.CreatePlayer(infoStream);
+            _restriction = _audioManager.CreatePlayer(questionStream);
+            _warning = _audioManager.CreatePlayer(warningStream);
+
+            _error.Volume = 1;
+            _info.Volume = 1;
+            _restriction.Volume = 1;
+            _warning.Volume = 1;
+            _loaded = true;
         }
-        _loaded = true;
-        var errorStream = await FileSystem.OpenAppPackageFileAsync("error.wav");
-        var infoStream = await FileSystem.OpenAppPackageFileAsync("info.wav");
-        var questionStream = await FileSystem.OpenAppPackageFileAsync("question.wav");
-        var warningStream = await FileSystem.OpenAppPackageFileAsync("warning2.wav");
-
-        _error = _audioManager.CreatePlayer(errorStream);
-        _info = _audioManager.CreatePlayer(infoStream);
-        _restriction = _audioManager.CreatePlayer(questionStream);
-        _warning = _audioManager.CreatePlayer(warningStream);
-
-        _error.Volume = 1;
-        _info.Volume = 1;
-        _restriction.Volume = 1;
-        _warning.Volume = 1;
+        finally
+        {
+            _loading.Release();
+        }
     }
 }

@@ -135,7 +135,10 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
             catch(IOException) 
             {
                 retry++;
-                done = retry >= 10;
+                if (retry >= 10)
+                {
+                    throw;
+                }
                 await Task.Delay(TimeSpan.FromMilliseconds(250));
             }
         } while (!done);
@@ -184,7 +187,7 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
             }
 
             if (httpResponseMessage.StatusCode == HttpStatusCode.NoContent ||
-                httpResponseMessage.Content.Headers.ContentLength is null or 0 ||
+                httpResponseMessage.Content.Headers.ContentLength is 0 ||
                 httpResponseMessage.Content.Headers.ContentType is null)
             {
                 return null;
@@ -192,7 +195,7 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
 
             return await httpResponseMessage.Content.ReadFromJsonAsync<R?>(_jsonSerializerOptions);
         }
-        catch (HttpRequestException ex) when (tryCount < maxRetries)
+        catch (HttpRequestException ex) when (tryCount < maxRetries && (ex.StatusCode is null or HttpStatusCode.Unauthorized or HttpStatusCode.RequestTimeout or HttpStatusCode.TooManyRequests || (int)ex.StatusCode >= 500))
         {
             _logger.Error(ex, ex.Message);
             _logger.Information($"Essai {tryCount}, attente de {delay}ms", tryCount, delay);

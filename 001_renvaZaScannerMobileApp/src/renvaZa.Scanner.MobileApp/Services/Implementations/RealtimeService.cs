@@ -20,7 +20,8 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
         private HubConnection _hubConnection;
         private IDisposable? _showScanSumarySubscription;
         private IDisposable? _showScanActivitiesSubscription;
-        private CancellationTokenSource _disconnectCancellationTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource? _disconnectCancellationTokenSource = new CancellationTokenSource();
+        private Task _startTask = Task.CompletedTask;
 
         public RealtimeService(ITokenUtility tokenUtility, IMessenger messenger, IPreferencesService preferencesService, ILogService logService)
         {
@@ -229,7 +230,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
 
         private async Task Connect()
         {
-            _disconnectCancellationTokenSource?.Cancel();
+            Interlocked.Exchange(ref _disconnectCancellationTokenSource, null)?.Cancel();
 
             if (_hubConnection.State == HubConnectionState.Connected)
             {
@@ -240,6 +241,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
             if (_hubConnection.State == HubConnectionState.Connecting)
             {
                 _logService.Information("RealtimeService - Calling Connect but already connecting");
+                await _startTask;
                 return;
             }
 
@@ -256,7 +258,8 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
             }
 
             _logService.Information("RealtimeService - Connect");
-            await _hubConnection.StartAsync();
+            _startTask = _hubConnection.StartAsync();
+            await _startTask;
         }
 
         private async Task Disconnect()
@@ -277,14 +280,18 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
                 return;
             }
 
-            _disconnectCancellationTokenSource = new CancellationTokenSource();
+            var disconnectCancellationTokenSource = _disconnectCancellationTokenSource = new CancellationTokenSource();
             _logService.Information("DisconnectIfNoListeners");
-            Task.Delay(1000, _disconnectCancellationTokenSource.Token).ContinueWith(async t =>
+            Task.Delay(1000, disconnectCancellationTokenSource.Token).ContinueWith(async t =>
             {
-                _disconnectCancellationTokenSource.Dispose();
-                _disconnectCancellationTokenSource = null;
+                // Only the latest delay, not cancelled nor taken by Connect, may disconnect.
+                var current = Interlocked.CompareExchange(ref _disconnectCancellationTokenSource, null, disconnectCancellationTokenSource) == disconnectCancellationTokenSource;
+                if (current)
+                {
+                    disconnectCancellationTokenSource.Dispose();
+                }
 
-                if (t.IsCompleted && !t.IsFaulted && !t.IsCanceled)
+                if (current && t.IsCompleted && !t.IsFaulted && !t.IsCanceled)
                 {
                     _logService.Information("DisconnectIfNoListeners - Disconnecting");
                     await Disconnect();

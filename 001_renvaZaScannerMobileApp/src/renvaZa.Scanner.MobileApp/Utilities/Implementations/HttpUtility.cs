@@ -125,7 +125,7 @@ public class HttpUtility : IHttpUtility
                 return default;
             }
 
-            if (httpResponseMessage.Content.Headers.ContentLength is null or 0)
+            if (httpResponseMessage.Content.Headers.ContentLength is 0)
             {
                 return default;
             }
@@ -137,7 +137,7 @@ public class HttpUtility : IHttpUtility
 
             return await httpResponseMessage.Content.ReadFromJsonAsync<R>(_jsonSerializerOptions);
         }
-        catch (HttpRequestException ex) when (tryCount < maxRetries)
+        catch (HttpRequestException ex) when (tryCount < maxRetries && (ex.StatusCode is null or System.Net.HttpStatusCode.RequestTimeout or System.Net.HttpStatusCode.TooManyRequests || (int)ex.StatusCode >= 500))
         {
             _logger.Error(ex, ex.Message);
             _logger.Information($"Essai {tryCount}, attente de {delay}ms", tryCount, delay);

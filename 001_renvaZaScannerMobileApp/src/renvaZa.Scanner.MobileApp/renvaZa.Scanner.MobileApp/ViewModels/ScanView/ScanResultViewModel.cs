@@ -171,7 +171,7 @@ public partial class ScanResultViewModel : BaseViewModel<ScanResultViewModel>, I
     for (var i = 0; i < 10; i++)
     {
       await visualElement.FadeTo(0d, 500, Easing.CubicInOut);
-      await visualElement.FadeTo(100d, 250, Easing.CubicInOut);
+      await visualElement.FadeTo(1d, 250, Easing.CubicInOut);
       await Task.Delay(500);
     }
   }

@@ -24,6 +24,7 @@ public class MiscService : IMiscService
     var scannerName = _preferencesService.ScannerName;
 
     var files = _logService.GetLogFiles();
+    var activeLogFile = files.MaxBy(f => File.GetLastWriteTimeUtc(f)); // the logger still writes to the newest file
 
     var baseUrl = new Uri(_preferencesService.ApiUrl);
     var sendFileUri = new Uri(baseUrl, _SendFileUrl);
@@ -36,7 +37,10 @@ public class MiscService : IMiscService
       {
         _logService.Information("Envoi de {file}", file);
         await _tuxedoScannerHttpUtility.SendFile(sendFileUri, file, deviceName, scannerName);
-        _logService.DeleteFile(file);
+        if (file != activeLogFile)
+        {
+          _logService.DeleteFile(file);
+        }
       }
       catch (Exception e)
       {

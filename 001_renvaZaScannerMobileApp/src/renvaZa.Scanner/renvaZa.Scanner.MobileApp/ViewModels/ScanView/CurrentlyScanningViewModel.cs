@@ -131,6 +131,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                 catch (HttpRequestException httpReqEx)
                 {
                     _logService.Error(httpReqEx, nameof(StartReceivingSummary));
+                    throw;
                 }
             });
         }

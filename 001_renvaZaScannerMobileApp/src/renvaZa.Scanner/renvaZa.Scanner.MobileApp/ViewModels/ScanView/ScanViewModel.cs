@@ -185,6 +185,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
             _deviceService.InvokeOnMainThread(async () =>
             {
                 DisposeCurrentScannerDeviceView();
+                (ScannerDeviceView!.Content?.BindingContext as IScanningDeviceViewModel)?.Dispose();
 
                 var scanMethod = _preferencesService.ScanMethod;
 
@@ -364,6 +365,10 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                         {
                             SetResultView(message.ScannedCode, result);
                         }
+                        else
+                        {
+                            SetScannerDeviceView();
+                        }
 
                         return;
                     }
@@ -372,11 +377,13 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                 {
                     _logService.Error(ex, nameof(OnScanResultActionMessage));
                     await _alertUtility.Display(C.Error, C.NetworkIsUnreachable, C.OK);
+                    SetScannerDeviceView();
                 }
                 catch (Exception ex)
                 {
                     _logService.Error(ex, nameof(OnScanResultActionMessage));
                     await _alertUtility.Display(C.Error, ex.Message, C.OK);
+                    SetScannerDeviceView();
                 }
                 finally
                 {
@@ -402,6 +409,10 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                     if (outResult != null)
                     {
                         SetResultView(scannedCode, outResult);
+                    }
+                    else
+                    {
+                        SetScannerDeviceView();
                     }
 
                     return;
@@ -431,6 +442,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
             {
                 _logService.Error(ex, nameof(OnCodeScanned));
                 await _alertUtility.Display(C.Error, ex.Message, C.OK);
+                SetScannerDeviceView();
             }
             finally
             {
