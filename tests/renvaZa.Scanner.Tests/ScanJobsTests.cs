@@ -131,6 +131,22 @@ public class ScanJobsTests
         await AppSession.Until(() => Host.Plays == plays + 1);
     }
 
+    [Fact]
+    public async Task After_an_error_on_a_scanned_code_the_scanner_comes_back()
+    {
+        await using var session = await AppSession.Start();
+        var scan = await OpenScanPage();
+        await AppSession.Run(scan, nameof(ScanViewModel.UseKeyboardScanCommand));
+        await AppSession.Until(() => scan.ScannerDeviceView!.Content is KeyboardScanView);
+        var keyboard = (KeyboardScanViewModel)scan.ScannerDeviceView!.Content!.BindingContext!;
+        keyboard.SearchText = "#"; // no code left once its special characters are removed: the result view refuses it
+
+        await AppSession.Run(keyboard, nameof(KeyboardScanViewModel.SearchCommand));
+        (await Host.NextAlert()).Answer(false);
+
+        await AppSession.Until(() => scan.ScannerDeviceView!.Content is KeyboardScanView { BindingContext: var next } && next != keyboard);
+    }
+
     /// <summary>An audio manager that fails once, as a sound that can't be read yet.</summary>
     sealed class FailsOnce : Plugin.Maui.Audio.IAudioManager
     {

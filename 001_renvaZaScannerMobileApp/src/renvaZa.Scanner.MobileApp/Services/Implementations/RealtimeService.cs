@@ -21,7 +21,6 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
         private IDisposable? _showScanSumarySubscription;
         private IDisposable? _showScanActivitiesSubscription;
         private CancellationTokenSource? _disconnectCancellationTokenSource = new CancellationTokenSource();
-        private Task _startTask = Task.CompletedTask;
 
         public RealtimeService(ITokenUtility tokenUtility, IMessenger messenger, IPreferencesService preferencesService, ILogService logService)
         {
@@ -241,7 +240,6 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
             if (_hubConnection.State == HubConnectionState.Connecting)
             {
                 _logService.Information("RealtimeService - Calling Connect but already connecting");
-                await _startTask;
                 return;
             }
 
@@ -258,8 +256,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
             }
 
             _logService.Information("RealtimeService - Connect");
-            _startTask = _hubConnection.StartAsync();
-            await _startTask;
+            await _hubConnection.StartAsync();
         }
 
         private async Task Disconnect()
