@@ -154,7 +154,11 @@ public class ScanJobsTests
 
         public Plugin.Maui.Audio.IAudioPlayer CreatePlayer(Stream audioStream)
         {
-            if (!_failed && (_failed = true)) throw new IOException("busy");
+            if (!_failed)
+            {
+                _failed = true;
+                throw new IOException("busy");
+            }
             return Plugin.Maui.Audio.AudioManager.Current.CreatePlayer(audioStream);
         }
     }
