@@ -29,8 +29,8 @@ namespace renvaZa.Infrastructure
         {
             get
             {
-                var extMsg = IsExternal ? _externalId : _id.ToString();
-                return $"Invalid operation on a deleted {_entity} ID {extMsg}";
+                var idText = IsExternal ? _externalId : _id.ToString();
+                return $"Invalid operation on a deleted {_entity} ID {idText}";
             }
         }
     }

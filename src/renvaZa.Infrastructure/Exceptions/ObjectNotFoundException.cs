@@ -2,7 +2,7 @@ using System;
 
 namespace renvaZa.Infrastructure
 {
-    public partial class ObjectNotFoundException : Exception
+    public class ObjectNotFoundException : Exception
     {
         private int _id;
         private string _externalId;

@@ -15,8 +15,7 @@ namespace renvaZa.Infrastructure
 
             var exprBodyX = Expression.AndAlso(exprBody1, exprBody2);
 
-            var finalExpr = Expression.Lambda<Func<T, bool>>(exprBodyX, param);
-            return finalExpr;
+            return Expression.Lambda<Func<T, bool>>(exprBodyX, param);
         }
 
         public static Expression<Func<T, bool>> OrElse<T>(this Expression<Func<T, bool>> expr1,
@@ -29,8 +28,7 @@ namespace renvaZa.Infrastructure
 
             var exprBodyX = Expression.OrElse(exprBody1, exprBody2);
 
-            var finalExpr = Expression.Lambda<Func<T, bool>>(exprBodyX, param);
-            return finalExpr;
+            return Expression.Lambda<Func<T, bool>>(exprBodyX, param);
         }
 
         class ReplaceExpressionVisitor : ExpressionVisitor

@@ -28,7 +28,7 @@ namespace renvaZa.Infrastructure
 
         public static string NullIfWhiteSpace(this string s) => string.IsNullOrWhiteSpace(s) ? null : s;
 
-        public static byte[] ToBase64Bytes(this string str)
+        public static byte[] ToUtf8Bytes(this string str)
         {
             if (str == null) throw new ArgumentNullException(nameof(str));
             return Encoding.UTF8.GetBytes(str);
@@ -37,7 +37,7 @@ namespace renvaZa.Infrastructure
         public static string ToBase64String(this string str)
         {
             if (str == null) throw new ArgumentNullException(nameof(str));
-            return Convert.ToBase64String(ToBase64Bytes(str));
+            return Convert.ToBase64String(ToUtf8Bytes(str));
         }
 
         public static string RandomString(int length)
@@ -46,7 +46,7 @@ namespace renvaZa.Infrastructure
 
             while (stringBuilder.Length != length)
             {
-                stringBuilder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789"[RandomNumberGenerator.GetInt32(("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789").Length)]);
+                stringBuilder.Append("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789"[RandomNumberGenerator.GetInt32("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789".Length)]);
             }
 
             return stringBuilder.ToString();

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace renvaZa.Infrastructure
 {
-    public static class EnumExtentions
+    public static class EnumExtensions
     {
         public static IList<T> ToList<T>() => Enum.GetNames(typeof(T))
           .Select(s => (T)Enum.Parse(typeof(T), s))
