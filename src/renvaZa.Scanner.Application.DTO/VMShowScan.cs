@@ -159,17 +159,17 @@ public class VMShowScanTicket : VMShowScan
     {
         return showScans
             .Where(scan => scan is VMShowScanTicket)
-            .Select(show => Cast(show))
+            .Select(scan => Cast(scan))
             .ToArray();
     }
 
     public static VMShowScan CastAsTicketOrLetIn(VMShowScan scan)
     {
         if (scan is VMShowScanTicket)
-            return scan as VMShowScanTicket;
+            return scan;
 
         if (scan is VMShowScanLetIn)
-            return scan as VMShowScanLetIn;
+            return scan;
 
         return null;
     }
@@ -178,7 +178,7 @@ public class VMShowScanTicket : VMShowScan
     {
         return showScans
             .Where(scan => scan is VMShowScanTicket || scan is VMShowScanLetIn)
-            .Select(show => CastAsTicketOrLetIn(show))
+            .Select(scan => CastAsTicketOrLetIn(scan))
             .ToArray();
     }
 

@@ -10,7 +10,7 @@ public class SearchRequest
     /// <summary>
     /// Chaine de caractères servant au filtrage
     /// </summary>
-    public string SearchString { get; set; } = default;
+    public string SearchString { get; set; }
 
     /// <summary>
     /// N'afficher que les tickets qui sont valides
@@ -25,5 +25,5 @@ public class SearchRequest
     /// <summary>
     /// La page à retourner
     /// </summary>
-    public int PageNumber { get; set; } = default!;
+    public int PageNumber { get; set; }
 }
