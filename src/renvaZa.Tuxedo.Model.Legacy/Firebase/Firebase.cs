@@ -1,4 +1,3 @@
-using renvaZa.Tuxedo.Model.Legacy.Firebase;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using renvaZa.Tuxedo.Model.Legacy.Firebase.Contact;
 using System.Text.Json.Serialization;
 
 namespace renvaZa.Tuxedo.Model.Legacy.Firebase.Contact
