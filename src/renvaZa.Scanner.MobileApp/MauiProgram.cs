@@ -50,12 +50,12 @@ public static class MauiProgram
     public static MauiAppBuilder RegisterOtherDependencies(this MauiAppBuilder mauiAppBuilder)
     {
         mauiAppBuilder.Services
-            .AddSingleton<IMessenger>(config => WeakReferenceMessenger.Default);
+            .AddSingleton<IMessenger>(serviceProvider => WeakReferenceMessenger.Default);
 
         mauiAppBuilder.Services
-            .AddSingleton<Services.ISecureStorage>(config =>
+            .AddSingleton<Services.ISecureStorage>(serviceProvider =>
             {
-                var deviceInfo = config.GetRequiredService<IDeviceInfo>();
+                var deviceInfo = serviceProvider.GetRequiredService<IDeviceInfo>();
                 if (deviceInfo.DeviceType == DeviceType.Virtual
                     && deviceInfo.Platform == DevicePlatform.iOS)
                     return new NoSecureStorage();
@@ -85,7 +85,7 @@ public static class MauiProgram
             .AddSingleton<IVibrationUtility, VibrationUtility>()
             .AddSingleton<IResourceUtilities, ResourceUtilities>();
 
-        mauiAppBuilder.Services.AddSingleton(config => new JsonSerializerOptions
+        mauiAppBuilder.Services.AddSingleton(serviceProvider => new JsonSerializerOptions
         {
             Converters = { new JsonStringEnumConverter() },
             PropertyNamingPolicy = JsonNamingPolicy.CamelCase
@@ -93,7 +93,7 @@ public static class MauiProgram
 
         mauiAppBuilder.Services.AddHttpClient();
 
-        mauiAppBuilder.Services.AddSingleton(config =>
+        mauiAppBuilder.Services.AddSingleton(serviceProvider =>
             new LoggerConfigurations(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                 "scanner-log.txt"));
 
@@ -122,13 +122,13 @@ public static class MauiProgram
         foreach (var serviceType in types.Where(t => t.IsInterface))
             if (!mauiAppBuilder.Services.Any(s => s.ServiceType == serviceType))
             {
-                var ccList = types.Where(t => t.IsClass && t.IsAssignableTo(serviceType));
+                var implementations = types.Where(t => t.IsClass && t.IsAssignableTo(serviceType));
 
-                if (ccList.Count() != 0 && ccList.Count() <= 1)
+                if (implementations.Count() != 0 && implementations.Count() <= 1)
                 {
-                    var ccType = types.SingleOrDefault(t => t.IsClass && t.IsAssignableTo(serviceType));
-                    if (ccType != null)
-                        mauiAppBuilder.Services.AddTransient(serviceType, ccType);
+                    var implementationType = types.SingleOrDefault(t => t.IsClass && t.IsAssignableTo(serviceType));
+                    if (implementationType != null)
+                        mauiAppBuilder.Services.AddTransient(serviceType, implementationType);
                 }
             }
 

@@ -30,7 +30,7 @@ public class ScanJobsTests
     /// <summary>The result view shown after <paramref name="previous"/>, once the scan page is no longer working.</summary>
     static async Task<ScanResultViewModel> Result(ScanViewModel scan, ScanResultViewModel? previous = null)
     {
-        await AppSession.Until(() => scan.ScannerResultView!.Content?.BindingContext is ScanResultViewModel r && r != previous && !scan.ScanOperationIsProgress);
+        await AppSession.Until(() => scan.ScannerResultView!.Content?.BindingContext is ScanResultViewModel r && r != previous && !scan.ScanOperationInProgress);
         return (ScanResultViewModel)scan.ScannerResultView!.Content!.BindingContext!;
     }
 

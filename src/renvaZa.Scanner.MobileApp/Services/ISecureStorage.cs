@@ -4,7 +4,7 @@ namespace renvaZa.Scanner.MobileApp.Services
 {
     public interface ISecureStorage
     {
-        Task Clear(string storageKeyß);
+        Task Clear(string storageKey);
         Task<string> Get(string storageKey);
         Task Save(string storageKey, string value);
     }

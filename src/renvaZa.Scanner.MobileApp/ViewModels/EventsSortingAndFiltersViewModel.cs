@@ -11,7 +11,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels;
 public partial class EventsSortingAndFiltersViewModel : BaseViewModel<EventsSortingAndFiltersViewModel>
 {
     #region Fields
-    private bool _preferencesSetted;
+    private bool _preferencesLoaded;
     private readonly IPreferencesService _preferencesService;
     
     #endregion Fields
@@ -68,14 +68,14 @@ public partial class EventsSortingAndFiltersViewModel : BaseViewModel<EventsSort
 
         SelectedFilter = Filters.Single(f => f.Value == _preferencesService.FilterEventsBy);
 
-        _preferencesSetted = true;
+        _preferencesLoaded = true;
     }
 
     protected override void OnPropertyChanged(PropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);
 
-        if (_preferencesSetted) SavePreferences();
+        if (_preferencesLoaded) SavePreferences();
     }
 
     public void SavePreferences()

@@ -105,7 +105,6 @@ namespace renvaZa.Scanner.MobileApp.ViewModels
             _autonomousModeEnabled = _preferencesService.AutonomousModeEnabled;
             _autonomousModeTimer = _preferencesService.AutonomousModeTimer;
             BarcodePreferenceToProperties(_preferencesService);
-            _miscService = miscService;
         }
 
         protected override void OnPropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)

@@ -1,6 +1,5 @@
 using renvaZa.Scanner.MobileApp.Services;
 using renvaZa.Scanner.MobileApp.ViewModels;
-using Infrastructure = renvaZa.Infrastructure;
 
 namespace renvaZa.Scanner.MobileApp.Views
 {
@@ -11,7 +10,7 @@ namespace renvaZa.Scanner.MobileApp.Views
         public CustomerInformationsView(CustomerInformationsViewModel viewModel, ILogService logService)
         {
             _logService = logService;
-            BindingContext = Infrastructure::ArgumentUtility.NotNull(viewModel, nameof(viewModel));
+            BindingContext = ArgumentUtility.NotNull(viewModel, nameof(viewModel));
             InitializeComponent();
         }
 

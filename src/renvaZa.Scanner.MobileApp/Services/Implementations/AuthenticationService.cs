@@ -54,13 +54,13 @@ public class AuthenticationService(
         username.NotNullOrWhiteSpace();
         password.NotNullOrWhiteSpace();
 
-        var signInResult = await FirebaseSignIn(username, password);
+        var userCredential = await FirebaseSignIn(username, password);
 
-        var idUser = signInResult.User.Uid;
-        var firebaseToken = signInResult.User.Credential.IdToken;
+        var idUser = userCredential.User.Uid;
+        var firebaseToken = userCredential.User.Credential.IdToken;
 
         _deviceCacheService.SignInResult = new SignInResult
-            (idUser, firebaseToken, signInResult);
+            (idUser, firebaseToken, userCredential);
 
         await _preferencesService.SetIdToken(_deviceCacheService.SignInResult.IdToken);
 
@@ -109,8 +109,8 @@ public class AuthenticationService(
             HttpClient = _httpClientFactory.CreateClient()
         });
 
-        var auth = UsernameToEmail(username);
-        return await client.SignInWithEmailAndPasswordAsync(auth, password);
+        var email = UsernameToEmail(username);
+        return await client.SignInWithEmailAndPasswordAsync(email, password);
     }
 
     private async Task<LoginResponse?> TuxedoScannerSignIn(string idToken)

@@ -61,12 +61,12 @@ internal class ContactService : IContactService
 
         try
         {
-            var addressDictionary = await _httpUtility.GetAuthInQuery<IDictionary<string, T>>(url);
-            if (addressDictionary is null)
+            var dependencies = await _httpUtility.GetAuthInQuery<IDictionary<string, T>>(url);
+            if (dependencies is null)
             {
                 return [];
             }
-            return addressDictionary.Values;
+            return dependencies.Values;
         }
         catch(Exception ex)
         {

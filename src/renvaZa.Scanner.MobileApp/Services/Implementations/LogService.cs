@@ -52,9 +52,7 @@ namespace renvaZa.Scanner.MobileApp.Services
 
     public string[] GetLogFiles()
     {
-      var fileList =  Directory.EnumerateFiles(_loggerConfiguration.BaseLogFolder).ToList();
-
-      return fileList.ToArray();
+      return Directory.EnumerateFiles(_loggerConfiguration.BaseLogFolder).ToArray();
     }
 
     public void DeleteFile(string filePath) => File.Delete(filePath);

@@ -178,9 +178,9 @@ public abstract class BasePreferencesService : IBasePreferencesService
 
   protected T GetPreference<T>(T defaultValue, [CallerMemberName] string name = "") where T : struct
   {
-    var cnn = Enum.TryParse<T>(Preferences.Get(name, defaultValue.ToString()), out T result);
+    var parsed = Enum.TryParse<T>(Preferences.Get(name, defaultValue.ToString()), out T result);
 
-    return cnn ? result : defaultValue;
+    return parsed ? result : defaultValue;
   }
 
   protected void SetPreference(string? value, [CallerMemberName] string name = "") => Preferences.Set(name, value);

@@ -18,7 +18,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
         private readonly ILogService _logService;
         private readonly ITokenUtility _tokenUtility;
         private HubConnection _hubConnection;
-        private IDisposable? _showScanSumarySubscription;
+        private IDisposable? _showScanSummarySubscription;
         private IDisposable? _showScanActivitiesSubscription;
         private CancellationTokenSource? _disconnectCancellationTokenSource = new CancellationTokenSource();
 
@@ -125,16 +125,16 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
 
         public async Task ListenToShowScanSummary(string[] showIds)
         {
-            if (_showScanSumarySubscription is not null)
+            if (_showScanSummarySubscription is not null)
             {
                 _hubConnection.Remove("ReceiveShowScanSummary");
-                _showScanSumarySubscription.Dispose();
-                _showScanSumarySubscription = null;
+                _showScanSummarySubscription.Dispose();
+                _showScanSummarySubscription = null;
             }
 
             await Connect();
 
-            _showScanSumarySubscription = _hubConnection.On<VMShowScanSummary>("ReceiveShowScanSummary", OnReceiveShowScanSummary);
+            _showScanSummarySubscription = _hubConnection.On<VMShowScanSummary>("ReceiveShowScanSummary", OnReceiveShowScanSummary);
 
             foreach (var id in showIds)
             {
@@ -145,11 +145,11 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
 
         public async Task UnlistenToShowScanSummary(string[] showIds)
         {
-            if (_showScanSumarySubscription is not null)
+            if (_showScanSummarySubscription is not null)
             {
                 _hubConnection.Remove("ReceiveShowScanSummary");
-                _showScanSumarySubscription.Dispose();
-                _showScanSumarySubscription = null;
+                _showScanSummarySubscription.Dispose();
+                _showScanSummarySubscription = null;
             }
 
             foreach (var id in showIds)
@@ -204,7 +204,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
             if (message == LifecycleEvent.Stopped)
             {
                 _showScanActivitiesSubscription?.Dispose();
-                _showScanSumarySubscription?.Dispose();
+                _showScanSummarySubscription?.Dispose();
                 Disconnect();
                 return;
             }
@@ -272,7 +272,7 @@ namespace renvaZa.Scanner.MobileApp.Services.Implementations
                 return;
             }
 
-            if (_showScanSumarySubscription is not null)
+            if (_showScanSummarySubscription is not null)
             {
                 return;
             }

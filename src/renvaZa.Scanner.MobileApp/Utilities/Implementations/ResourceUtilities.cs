@@ -37,17 +37,17 @@ public class ResourceUtilities : IResourceUtilities
             {
                 var valueDictionary = dictionaries[key];
 
-                foreach (var k2 in resourceDictionary.Keys)
+                foreach (var resourceKey in resourceDictionary.Keys)
                 {
-                    var value = resourceDictionary[k2];
+                    var value = resourceDictionary[resourceKey];
 
-                    if (valueDictionary.ContainsKey(k2))
+                    if (valueDictionary.ContainsKey(resourceKey))
                     { // overwrite old value, if it exists
-                        valueDictionary[k2] = value;
+                        valueDictionary[resourceKey] = value;
                     }
                     else
                     { // add new value
-                        valueDictionary.Add(k2, value);
+                        valueDictionary.Add(resourceKey, value);
                     }
                 }
             }

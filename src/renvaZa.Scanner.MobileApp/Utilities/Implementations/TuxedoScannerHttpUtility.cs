@@ -71,9 +71,8 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
             {
                 using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(20));
 
-                var httpResponseMessage = await httpClient.SendAsync(request, cts.Token)
+                return await httpClient.SendAsync(request, cts.Token)
                     .ConfigureAwait(false);
-                return httpResponseMessage;
             }
         );
     }
@@ -97,9 +96,8 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
                 request.Content = jsonContent;
 
                 using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(20));
-                var httpResponseMessage = await httpClient.SendAsync(request, cts.Token)
+                return await httpClient.SendAsync(request, cts.Token)
                     .ConfigureAwait(false);
-                return httpResponseMessage;
             }, token);
     }
 
@@ -117,12 +115,12 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
                     async (httpClient, request) =>
                     {
                         var fileName = Path.GetFileName(filePath);
-                        using var image = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                        using var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                         using var req = new HttpRequestMessage(HttpMethod.Post, requestUri);
                         using var content = new MultipartFormDataContent
                         {
-                            { new StreamContent(image), "file", fileName },
+                            { new StreamContent(fileStream), "file", fileName },
                             { new StringContent(deviceName ?? ""), "deviceName" },
                             { new StringContent(scannerName ?? ""), "scannerName" }
                         };

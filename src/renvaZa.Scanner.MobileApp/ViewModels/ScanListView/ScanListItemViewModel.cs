@@ -75,26 +75,26 @@ public partial class ScanListItemViewModel : BaseViewModel<ScanListItemViewModel
         IsSendingActivity = true;
         try
         {
-            PerformScanActivityResult? out_result = null;
+            PerformScanActivityResult? result = null;
             if (_eventTicket.IsIn())
             {
-                out_result = await _scanService.PerformOutActivity(
+                result = await _scanService.PerformOutActivity(
                     new[] { _eventTicket.ShowID },
                     _eventTicket.Code,
                     CurrentlyScanningSection);
             }
             else
             {
-                out_result = await _scanService.PerformInActivity(
+                result = await _scanService.PerformInActivity(
                     new[] { _eventTicket.ShowID },
                     _eventTicket.Code,
                     CurrentlyScanningSection,
                     false);
             }
 
-            if (out_result != null)
+            if (result != null)
             {
-                _messenger.Send(out_result.Scan);
+                _messenger.Send(result.Scan);
             }
         }
         catch (HttpRequestException ex)

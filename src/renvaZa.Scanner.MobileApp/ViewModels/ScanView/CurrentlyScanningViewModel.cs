@@ -139,7 +139,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
         private IDictionary<string, VMShowScanSummary> _summaries = new Dictionary<string, VMShowScanSummary>();
         private bool _disposedValue;
 
-        private void OnSummaryReceived(object sender, VMShowScanSummary summary)
+        private void OnSummaryReceived(object recipient, VMShowScanSummary summary)
         {
             if (summary == null)
             {

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView;
 
-public partial class KeyboardScanViewModel : BaseViewModel<CurrentlyScanningViewModel>, IScanningDeviceViewModel, IDisposable
+public partial class KeyboardScanViewModel : BaseViewModel<KeyboardScanViewModel>, IScanningDeviceViewModel, IDisposable
 {
     private readonly IPreferencesService _preferencesService;
       private readonly IMessenger _messagingCenter;

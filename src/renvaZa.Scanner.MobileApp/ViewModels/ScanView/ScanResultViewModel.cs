@@ -200,11 +200,11 @@ public partial class ScanResultViewModel : BaseViewModel<ScanResultViewModel>, I
       return;
     }
 
-    if (_scanningEvents.Select(s => s.ModeTable).Distinct().ToArray() is [var isModeBillet])
+    if (_scanningEvents.Select(s => s.ModeTable).Distinct().ToArray() is [var isModeTable])
     {
       var ticket = _result.Scan as VMShowScanTicket;
       TicketCode = _scannedCode;
-      TicketSeat = isModeBillet ? ticket?.Row : $"{ticket?.Row} {ticket?.Seat}".Trim();
+      TicketSeat = isModeTable ? ticket?.Row : $"{ticket?.Row} {ticket?.Seat}".Trim();
       TicketSection = ticket?.SeatSection;
       TicketSpectatorName = ticket?.CustomerName;
     }

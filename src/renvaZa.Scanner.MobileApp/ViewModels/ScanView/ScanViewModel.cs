@@ -49,7 +49,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
         private bool _isDeviceViewVisible;
 
         [ObservableProperty]
-        private bool _scanOperationIsProgress;
+        private bool _scanOperationInProgress;
 
         public ScanViewModel(IAlertUtility alertUtility, IDeviceService deviceService, ILogService logService,
             IMessenger messagingCenter, INavigationUtility navigationUtility, IPreferencesService preferencesService,
@@ -62,7 +62,6 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
             _deviceService = deviceService.NotNull(nameof(deviceService));
             _logService = logService.NotNull(nameof(logService));
             _messagingCenter = messagingCenter.NotNull(nameof(messagingCenter));
-            _navigationUtility = navigationUtility.NotNull(nameof(navigationUtility));
             _navigationUtility = navigationUtility.NotNull(nameof(navigationUtility));
             _preferencesService = preferencesService.NotNull(nameof(preferencesService));
             _quantumScanner = quantumScanner.NotNull(nameof(quantumScanner));
@@ -306,7 +305,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                 _logService.Information("Scan result action: {action} - Scan out: {scanOutMode} MainThread: {IsMainThread}", message.Action, ScanOutMode, MainThread.IsMainThread);
                 try
                 {
-                    _deviceService.InvokeOnMainThread(() => ScanOperationIsProgress = true);
+                    _deviceService.InvokeOnMainThread(() => ScanOperationInProgress = true);
                     DisposeCurrentScanResultView();
 
                     if (message.Action == ScanResultActionMessageAction.GoBackToScanning)
@@ -387,7 +386,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
                 }
                 finally
                 {
-                    _deviceService.InvokeOnMainThread(() => ScanOperationIsProgress = false);
+                    _deviceService.InvokeOnMainThread(() => ScanOperationInProgress = false);
                 }
             });
         }
@@ -396,7 +395,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
         {
             try
             {
-                _deviceService.InvokeOnMainThread(() => ScanOperationIsProgress = true);
+                _deviceService.InvokeOnMainThread(() => ScanOperationInProgress = true);
                 DisposeCurrentScannerDeviceView();
                 DisposeCurrentScanResultView();
 
@@ -446,7 +445,7 @@ namespace renvaZa.Scanner.MobileApp.ViewModels.ScanView
             }
             finally
             {
-                _deviceService.InvokeOnMainThread(() => ScanOperationIsProgress = false);
+                _deviceService.InvokeOnMainThread(() => ScanOperationInProgress = false);
             }
         }
 
