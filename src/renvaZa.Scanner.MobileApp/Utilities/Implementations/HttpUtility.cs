@@ -137,7 +137,7 @@ public class HttpUtility : IHttpUtility
 
             return await httpResponseMessage.Content.ReadFromJsonAsync<R>(_jsonSerializerOptions);
         }
-        catch (HttpRequestException ex) when (tryCount < maxRetries && (ex.StatusCode is null or System.Net.HttpStatusCode.RequestTimeout or System.Net.HttpStatusCode.TooManyRequests || (int)ex.StatusCode >= 500))
+        catch (HttpRequestException ex) when (tryCount < maxRetries && IsTransient(ex))
         {
             _logger.Error(ex, ex.Message);
             _logger.Information($"Essai {tryCount}, attente de {delay}ms", tryCount, delay);
@@ -155,4 +155,8 @@ public class HttpUtility : IHttpUtility
             throw;
         }
     }
+
+    /// <summary>A failure that may pass on a later try: no answer, a time-out, too many requests or a server error.</summary>
+    internal static bool IsTransient(HttpRequestException ex) =>
+        ex.StatusCode is null or System.Net.HttpStatusCode.RequestTimeout or System.Net.HttpStatusCode.TooManyRequests || (int)ex.StatusCode >= 500;
 }

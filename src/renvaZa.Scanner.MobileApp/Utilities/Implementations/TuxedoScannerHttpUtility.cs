@@ -193,7 +193,7 @@ public class TuxedoScannerHttpUtility : ITuxedoScannerHttpUtility
 
             return await httpResponseMessage.Content.ReadFromJsonAsync<R?>(_jsonSerializerOptions);
         }
-        catch (HttpRequestException ex) when (tryCount < maxRetries && (ex.StatusCode is null or HttpStatusCode.Unauthorized or HttpStatusCode.RequestTimeout or HttpStatusCode.TooManyRequests || (int)ex.StatusCode >= 500))
+        catch (HttpRequestException ex) when (tryCount < maxRetries && (ex.StatusCode == HttpStatusCode.Unauthorized || HttpUtility.IsTransient(ex)))
         {
             _logger.Error(ex, ex.Message);
             _logger.Information($"Essai {tryCount}, attente de {delay}ms", tryCount, delay);
